@@ -32,7 +32,7 @@ namespace CodeProjectForumsPostCountMonitor.Model {
 		}
 
 		private void Worker_DoWork( object sender, DoWorkEventArgs e ) {
-			string rawHtml = GetHttpPage( "http://www.codeproject.com/script/Forums/List.aspx", 10000 );
+			string rawHtml = GetHttpPage( Environment.GetEnvironmentVariable( "FORUM_LIST_URL" ) ?? "http://www.codeproject.com/script/Forums/List.aspx", 10000 );
 			HtmlDocument document = new HtmlDocument();
 			document.LoadHtml( rawHtml );
 			// Assumes every row of the forum table has td cells and exactly four of them for forum
