@@ -13,13 +13,17 @@ namespace CodeProjectForumsPostCountMonitor.Model {
 	/// </summary>
 	internal class CodeProjectForumCountFetcher {
 		private List<CodeProjectForum> forums = new List<CodeProjectForum>();
+		private BackgroundWorker worker;
 
 		public event EventHandler<CodeProjectForumCountFetcherEventArgs> FetchCompleted;
 
 		public void Fetch() {
-			// A new worker per fetch; RunWorkerCompleted is raised on the UI thread that started
-			// it.
-			var worker = new BackgroundWorker();
+			// A new worker per fetch, and none while the last one still runs, so only one thread
+			// updates the forums; RunWorkerCompleted is raised on the UI thread that started it.
+			if( worker != null && worker.IsBusy ) {
+				return;
+			}
+			worker = new BackgroundWorker();
 			worker.DoWork += Worker_DoWork;
 			worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
 			worker.RunWorkerAsync();
@@ -27,8 +31,8 @@ namespace CodeProjectForumsPostCountMonitor.Model {
 
 		private void Worker_RunWorkerCompleted( object sender, RunWorkerCompletedEventArgs e ) {
 			// Fires even when DoWork threw, so handlers get the forums as they stood after the
-			// last successful fetch.
-			FireFetchCompleted();
+			// last successful fetch, with the error that tells them so.
+			FireFetchCompleted( e.Error );
 		}
 
 		private void Worker_DoWork( object sender, DoWorkEventArgs e ) {
@@ -78,14 +82,15 @@ namespace CodeProjectForumsPostCountMonitor.Model {
 			}
 		}
 
-		public void FireFetchCompleted() {
+		public void FireFetchCompleted( Exception error ) {
 			if( FetchCompleted != null ) {
 				// Clones the list so the UI never holds the objects the worker thread updates.
 				FetchCompleted( this, new CodeProjectForumCountFetcherEventArgs() {
 					FetchedForums = Array.AsReadOnly(
 						forums.Select( f => f.Clone() )
 						.ToArray()
-					)
+					),
+					Error = error
 				} );
 			}
 		}

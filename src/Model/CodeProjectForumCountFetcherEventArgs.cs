@@ -7,5 +7,9 @@ namespace CodeProjectForumsPostCountMonitor.Model {
 	/// </summary>
 	internal class CodeProjectForumCountFetcherEventArgs:EventArgs {
 		public ReadOnlyCollection<CodeProjectForum> FetchedForums { get; set; }
+		/// <summary>
+		/// Why the fetch failed, or null; a failed fetch hands out the forums of the last good one.
+		/// </summary>
+		public Exception Error { get; set; }
 	}
 }

@@ -150,6 +150,11 @@ namespace CodeProjectForumsPostCountMonitor.ViewModel {
 		}
 
 		private void Fetcher_FetchCompleted( object sender, CodeProjectForumCountFetcherEventArgs e ) {
+			// A failed fetch hands out the gains of the last good one again: they are not listed twice.
+			if( e.Error != null ) {
+				this.StatusText = string.Format( "Fetch failed: {0}", e.Error.Message );
+				return;
+			}
 			// Only forums with a positive Delta are kept, largest first; the query is lazy and is
 			// enumerated again by Count below.
 			System.Collections.Generic.IEnumerable<CodeProjectForum> newForums = e.FetchedForums.Where( f => f.Delta > 0 ).OrderByDescending( item => item.Delta );
