@@ -94,7 +94,7 @@ namespace CodeProjectForumsPostCountMonitor.ViewModel {
 		}
 
 		private void Fetch() {
-			this.StatusText = string.Format( "Executing a fetch!" );
+			this.StatusText = "Executing a fetch!";
 			fetcher.Fetch();
 		}
 		#endregion
